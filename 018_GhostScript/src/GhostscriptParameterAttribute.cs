@@ -1,0 +1,17 @@
+using System;
+
+namespace GhostScript
+{
+    class GhostscriptParameterAttribute : Attribute
+    {
+        public GhostscriptParameterAttribute(string parameterName, bool flag)
+        {
+            this.ParameterName = parameterName;
+            this.Flag = flag;
+        }
+
+        public string ParameterName { get; set; }
+
+        public bool Flag { get; set; }
+    }
+}

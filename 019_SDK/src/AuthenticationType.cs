@@ -1,0 +1,9 @@
+namespace SDK
+{
+    public enum AuthenticationType
+    {
+        Password,
+
+        PrivateKey,
+    }
+}

@@ -383,7 +383,7 @@ namespace Cane
 		/// </summary>
 		private void Match(TokenType tokenType, string value)
 		{
-			if (_currentToken.Value != value)
+			if (!Equals(_currentToken.Value, value))
 			{
 				throw new ApplicationException(string.Format(
 					"Unexpected token value, was {0} when should be {1} at line {2} column {3}",

@@ -41,11 +41,12 @@ namespace Folder_Agent_Service
             ApplicationThread applicationThread;
 
             using (new ServiceNotifyIcon())
+            using (new ShutdownForegroundServiceTimer())
             {
                 applicationThread = new ApplicationThread();
 
                 // Blocks on the message loop with no main form until Application.Exit is called
-                // from the tray menu.
+                // from the tray menu or on the shutdown event.
                 Application.Run();
 
                 applicationThread.Stop();

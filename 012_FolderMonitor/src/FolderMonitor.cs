@@ -118,6 +118,7 @@ namespace FolderMonitor
                     return;
             }
             _fileSystemEvent = new FileSystemEvent(Folder, Recursive);
+            _running = true;
             _watcherThread.Start();
             Logger.LogMessage($"Monitoring folder {Folder}.", false);
         }
@@ -128,7 +129,6 @@ namespace FolderMonitor
             {
 
                 _fileSystemEvent.Start();
-                _running = true;
                 while (_running)
                 {
                     var filesToProcess = GetFilesToProcess();

@@ -69,7 +69,7 @@ namespace CopyFile
             var directory = Path.GetDirectoryName(path.ToString());
             var newPath = Path.Combine(directory, Template.Merge(scope, NewName));
 
-            if (Path.GetFullPath(path).Equals(Path.GetFullPath(newPath)))
+            if (Path.GetFullPath(path.ToString()).Equals(Path.GetFullPath(newPath)))
             {
                 Logger.LogMessage(string.Format("Renamed {0} to {1}", path, newPath));
                 return;

@@ -253,7 +253,7 @@ namespace GhostScript
 
         public void Run(IContext scope) 
         {
-            var executable = scope.GetValue("GhostscriptPath");
+            var executable = scope.GetValue("GhostscriptPath") as string;
             
             if (string.IsNullOrWhiteSpace(executable))
                 throw new ApplicationException("Ghostscript executable path not configured in options.");
@@ -289,8 +289,8 @@ namespace GhostScript
 
             propertiesForCommand.ForEach((info) => { args.Append(AddParameter(info) ?? ""); });
             
-            // After all attributes were added, attach to postscript file and use setup
-            args.Append(" -c .setpdfwrite -f " + QuoteArgument(path.ToString())); 
+            // After all attributes were added, attach to postscript file
+            args.Append(" -f " + QuoteArgument(path.ToString())); 
 
             var process = new Process
             {
@@ -348,9 +348,9 @@ namespace GhostScript
             var value = info.GetValue(this, null);
             
             if (attribute.Flag)
-                return "-" + attribute.ParameterName;
+                return " -" + attribute.ParameterName;
             
-            return "-" + attribute.ParameterName + "=" + Format(value);
+            return " -" + attribute.ParameterName + "=" + Format(value);
         }
 
         public bool Skip(System.Reflection.PropertyInfo info) 
@@ -364,6 +364,9 @@ namespace GhostScript
 
             if (type == typeof(string))
                 return QuoteArgument((string)value);
+
+            if (type == typeof(bool))
+                return value.ToString().ToLower();
 
             if (type == typeof(ColorModel))
                 return "/" + value;

@@ -4,7 +4,7 @@ namespace GhostScript
 {
     class GhostscriptParameterAttribute : Attribute
     {
-        public GhostscriptParameterAttribute(string parameterName, bool flag)
+        public GhostscriptParameterAttribute(string parameterName, bool flag = false)
         {
             this.ParameterName = parameterName;
             this.Flag = flag;

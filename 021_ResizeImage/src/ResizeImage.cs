@@ -32,7 +32,7 @@ namespace ResizeImage
         [Editor(typeof(TemplateTypeEditor), typeof(UITypeEditor))]
         public string SourcePath { get; set; }
 
-        [Category("Settings"), DisplayName("Destination Path"), Description("Where to save the resized image."), DefaultValue(@"{{ path | directory }}\thumbnails\{{ path | filename }}"), XmlAttribute]
+        [Category("Settings"), DisplayName("Destination Path"), Description("Where to save the resized image."), DefaultValue("{{ path | directory }}/thumbnails/{{ path | filename }}"), XmlAttribute]
         [Editor(typeof(TemplateTypeEditor), typeof(UITypeEditor))]
         public string DestinationPath { get; set; }
 

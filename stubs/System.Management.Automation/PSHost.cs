@@ -1,0 +1,25 @@
+// Stand-in for System.Management.Automation (not in Mono): the host contract a runspace is made with.
+using System;
+using System.Globalization;
+
+namespace System.Management.Automation.Host
+{
+    public abstract class PSHost
+    {
+        public abstract string Name { get; }
+        public abstract Version Version { get; }
+        public abstract Guid InstanceId { get; }
+        public abstract PSHostUserInterface UI { get; }
+        public abstract CultureInfo CurrentCulture { get; }
+        public abstract CultureInfo CurrentUICulture { get; }
+        public abstract void SetShouldExit(int exitCode);
+        public abstract void EnterNestedPrompt();
+        public abstract void ExitNestedPrompt();
+        public abstract void NotifyBeginApplication();
+        public abstract void NotifyEndApplication();
+    }
+
+    public abstract class PSHostUserInterface
+    {
+    }
+}

@@ -6,7 +6,8 @@ using System.Windows.Forms;
 namespace FolderAgentCore
 {
     /// <summary>
-    /// Lives in FolderAgentCore, not Helpers, because the UI program names it through that using.
+    /// Whether this program runs as administrator, and starting it again as one; the Windows service
+    /// needs it to be started, stopped or removed.
     /// </summary>
     public static class ElevationManager
     {

@@ -37,7 +37,7 @@ namespace GhostScript
         [Category("File Options")]
         [Description("The destination file to write the PDF to. Use template fields for a dynamic path.")]
         [DisplayName("Destination File")]
-        [DefaultValue("{{ path | directory }}\\{{ path | filenamewithoutextension }}.pdf")]
+        [DefaultValue("{{ path | directory }}/{{ path | filenamewithoutextension }}.pdf")]
         [Editor(typeof(TemplateTypeEditor), typeof(UITypeEditor))]
         [XmlAttribute]
         public string DestinationFile { get; set; }

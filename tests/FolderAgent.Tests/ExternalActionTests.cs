@@ -48,8 +48,7 @@ namespace FolderAgent.Tests
         {
             var scope = Scope(NewFile("page.ps", "%!PS\n/Helvetica findfont 24 scalefont setfont 72 720 moveto (Hello) show showpage\n"));
             scope.SetValue("GhostscriptPath", "/usr/bin/gs");
-            var action = new GhostScript.GhostScript { DestinationFile = "{{ path | directory }}/{{ path | filenamewithoutextension }}.pdf",
-                EncryptionRevision = GhostScript.GhostScript.EncryptionRev.R3, OwnerPassword = "secret", Permissions = -3904 };
+            var action = new GhostScript.GhostScript { EncryptionRevision = GhostScript.GhostScript.EncryptionRev.R3, OwnerPassword = "secret", Permissions = -3904 };
 
             Runner.Run(action, scope);
 

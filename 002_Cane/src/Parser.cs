@@ -66,6 +66,12 @@ namespace Cane
 							_currentToken.Column));
 				}
 			}
+			// A for or if left open leaves its node and block above the root.
+			if (_resultStack.Count > 1)
+			{
+				_resultStack.Pop();
+				throw new ApplicationException(string.Format("{0} tag without end{0} tag", _resultStack.Peek().NodeType.ToString().ToLower()));
+			}
 			return _resultStack.Peek();
 		}
 

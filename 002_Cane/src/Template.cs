@@ -548,9 +548,9 @@ namespace Cane
                 // then the type; other lines are skipped.
                 string[] vals = type.Split(new Char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
                 if (vals.Length == 2) {
-                    // Substring(1) drops the leading dot that GetExtension keeps, and the match is
-                    // case-sensitive, so "file.TXT" does not match a "txt" entry.
-                    if (extension.Substring(1) == vals[0]) return vals[1];
+                    // Substring(1) drops the leading dot that GetExtension keeps, and the match
+                    // ignores case, so "file.TXT" matches a "txt" entry.
+                    if (string.Equals(extension.Substring(1), vals[0], StringComparison.OrdinalIgnoreCase)) return vals[1];
                 }
             }
             return "application/octet-stream";

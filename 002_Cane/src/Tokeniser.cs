@@ -33,7 +33,8 @@ namespace Cane
 
         IEnumerable<Token> GetTokens()
         {
-            _start = _pos;
+            // Each enumeration scans from the start again, so the sequence can be walked twice.
+            _start = _pos = 0;
             _inTagOrVariable = false;
             while (_pos < _template.Length)
             {

@@ -81,7 +81,7 @@ namespace Compress
 
 			Logger.LogMessage("Creating zip file " + path, false);
 
-			ZipFile file = new ZipFile();
+			using ZipFile file = new ZipFile();
 
 			// Materialized into a list so the delete loop below walks the same attachments that
 			// were zipped, without calling GetAttachments a second time.

@@ -98,7 +98,7 @@ namespace Expand
 
         public bool Initialise(Form form)
         {
-            var _form = new TemplateEditor { Text = "Destination Folder" };
+            using var _form = new TemplateEditor { Text = "Destination Folder" };
             // Cancelling the prompt returns false, so the action is not initialised and no
             // destination is set.
             if (_form.ShowDialog(form) != System.Windows.Forms.DialogResult.OK)

@@ -33,16 +33,16 @@ namespace Failover
             // Children share one scope per Run, so a value one child sets is still there for the
             // next one tried.
             Context failoverContext = new Context(scope);
-            failoverContext.SetValue("success", true);
             foreach (ProxyTreeObject child in Children)
             {
                 try
                 {
+                    failoverContext.SetValue("success", true);
                     // A child that is not an IAction makes this cast throw, and that child is then
                     // handled like a failure.
                     IAction action = (IAction)child.Child;
                     Runner.Run(action, failoverContext);
-                    // "success" starts true in a fresh scope, so a child that never sets it counts
+                    // "success" is set true before each child, so a child that never sets it counts
                     // as succeeded and ends the loop; only an explicit bool false moves on to the
                     // next child.
                     dynamic success = failoverContext.GetValue("success");

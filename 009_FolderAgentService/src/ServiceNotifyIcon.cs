@@ -42,7 +42,7 @@ namespace Folder_Agent_Service
         private void OnShowMenu(Object sender, EventArgs e)
         {
             var path = AppDomain.CurrentDomain.BaseDirectory;
-            var process = new Process { StartInfo = { FileName = Path.Combine(path, "Folder Agent.exe") } };
+            using var process = new Process { StartInfo = { FileName = Path.Combine(path, "Folder Agent.exe") } };
 
             process.Start();
         }

@@ -28,7 +28,7 @@ namespace FolderAttachment
         public string Folder { get; set; }
 
         [XmlAttribute]
-        [DefaultValue("text/plain; charset=utf-8")]
+        [DefaultValue("{{ current_path | getmimetype }}")]
         [DisplayName("Content Type")]
         [Category("Settings")]
         public string ContentType { get; set; }
@@ -134,9 +134,8 @@ namespace FolderAttachment
             try
             {
                 var context = new Cane.Context(scope);
-                // The path is set on the caller's scope, not on the new context; the merge below
-                // relies on the context reading through to its parent scope to see "current_path".
-                scope.SetValue("current_path", file);
+                // The path is set on the new context, so the caller's scope is left as it was.
+                context.SetValue("current_path", file);
                 // The opened stream goes to the caller inside the detail and is not closed here.
                 return new AttachmentDetail
                 {

@@ -75,7 +75,9 @@ namespace CopyFile
                 return;
             }
 
-            if (File.Exists(newPath))
+            // A new name that differs only in case names the source itself on a case-insensitive
+            // file system, so it is not deleted as an existing file.
+            if (File.Exists(newPath) && !Path.GetFullPath(path.ToString()).Equals(Path.GetFullPath(newPath), StringComparison.OrdinalIgnoreCase))
             {
                 if (OverwriteDestinationFile)
                 {

@@ -19,7 +19,8 @@ namespace FolderAgentCore
         public bool IsServiceRunning()
         {
             // A new controller is created per call, so each status read is fresh.
-            return GetServiceController().Status == ServiceControllerStatus.Running;
+            using (var controller = GetServiceController())
+                return controller.Status == ServiceControllerStatus.Running;
         }
 
         public bool WaitForStopped(int timeout)
@@ -32,16 +33,22 @@ namespace FolderAgentCore
         public void Start()
         {
             // Start is skipped unless fully stopped, so a pending start or stop is left alone.
-            if (GetServiceController().Status != ServiceControllerStatus.Stopped)
-                return;
-            GetServiceController().Start();
+            using (var controller = GetServiceController())
+            {
+                if (controller.Status != ServiceControllerStatus.Stopped)
+                    return;
+                controller.Start();
+            }
         }
 
         public void Stop()
         {
-            if (GetServiceController().Status != ServiceControllerStatus.Running)
-                return;
-            GetServiceController().Stop();
+            using (var controller = GetServiceController())
+            {
+                if (controller.Status != ServiceControllerStatus.Running)
+                    return;
+                controller.Stop();
+            }
         }
 
         public void Kill()

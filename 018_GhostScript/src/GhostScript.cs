@@ -114,7 +114,8 @@ namespace GhostScript
         {
             DeviceGray,
             DeviceRGB,
-            DeviceCYMK
+            [XmlEnum("DeviceCYMK")]
+            DeviceCMYK
         }
 
         [Category("Ghostscript Options (Advanced)")]

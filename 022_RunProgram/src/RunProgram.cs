@@ -106,7 +106,7 @@ namespace RunProgram
             // }}" expands to the scope's path value before launch.
             string parameters = Template.Merge(scope, this.Parameters);
 
-            var process = new Process
+            using var process = new Process
                 {
                     StartInfo =
                         {
@@ -128,9 +128,8 @@ namespace RunProgram
             // 2147483 seconds overflows the multiplication.
             var timeout = this.Timeout > 0 ? this.Timeout*1000 : -1;// milliseconds
 
-            // If the waiting thread is interrupted, the exception is swallowed and execution falls
-            // through to the exit-code check. That check reads ExitCode, which throws if the
-            // process has not exited yet.
+            // If the waiting thread is interrupted, the interrupt goes on to the caller before the
+            // exit-code check, which reads ExitCode and so needs the process to have exited.
             try
             {
                 // On timeout the process is left running. Only the step fails.
@@ -145,7 +144,9 @@ namespace RunProgram
                 }
             }
             catch (ThreadInterruptedException)
-            {}
+            {
+                throw;
+            }
             
             // The exit code is only inspected after a completed wait, so ExitCode is valid on the
             // normal path.

@@ -78,7 +78,7 @@ namespace ShellPrint
 			if (verbs.Contains("printto"))
 			{
 				info.Verb = "printto";
-				info.Arguments = Printer;
+				info.Arguments = "\"" + Printer + "\"";
 			}
 			else if (verbs.Contains("print"))
 			{
@@ -91,7 +91,7 @@ namespace ShellPrint
 				throw new ApplicationException("Unable to print " + path + " install an application capable of printing this file type.");
 			}
 
-			var process = new System.Diagnostics.Process { StartInfo = info };
+			using var process = new System.Diagnostics.Process { StartInfo = info };
 
 			Logger.LogMessage("Printing document " + path, false);
 
@@ -109,6 +109,8 @@ namespace ShellPrint
 			}
 			catch(System.Threading.ThreadInterruptedException)
 			{
+				// The monitor is stopping: the wait ends and the interrupt goes on to the caller.
+				throw;
 			}
 		}
 

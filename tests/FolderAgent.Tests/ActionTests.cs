@@ -197,18 +197,23 @@ namespace FolderAgent.Tests
             Assert.Equal(written != "else\n", scope.GetValue("success"));
         }
 
-        [Fact]
-        public void Failover_RunsTheNextChildAfterAFailingOne()
+        // A child fails by throwing, or by setting "success" to false as a Decision does.
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void Failover_RunsTheNextChildAfterAFailingOne(bool throws)
         {
             var failover = new Failover.Failover();
-            failover.Children.Add(P(new RunProgram.RunProgram { Program = "/bin/false", CheckReturnValue = RunProgram.CheckReturnValue.ThrowOnError }));
+            var rules = new Rules();
+            rules.Conditions.Add(new Rule { Variable = "path", Operator = "ends_with", Value = ".pdf" });
+            failover.Children.Add(P(throws ? new RunProgram.RunProgram { Program = "/bin/false", CheckReturnValue = RunProgram.CheckReturnValue.ThrowOnError } : (ITreeObject)new Decision.Decision { Rules = rules }));
             failover.Children.Add(P(Write("second")));
             failover.Children.Add(P(Write("third")));
 
             Runner.Run(failover, Scope(NewFile("a.txt")));
 
             Assert.Equal("second\n", Out);
-            Assert.Contains("Error: Caught exception: 'Application exited with exit code 1' while running actions, failing over.", Log);
+            Assert.Equal(throws, Log.Contains("Error: Caught exception: 'Application exited with exit code 1' while running actions, failing over."));
         }
 
         [Theory]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Cane;
 using Xunit;
 
@@ -43,10 +44,17 @@ namespace FolderAgent.Tests
         [InlineData("{% for x in list %}{% for y in list %}{{ x | trim }}{{ y | trim }},{% endfor %}{% endfor %}", "aa,ab,ba,bb,")]
         [InlineData("{{ user.name }}|{{ file | getmimetype }}", "Ann|application/octet-stream")]
         [InlineData("[{{ missing }}][{{ smtppassword }}]", "[][]")]
-        [InlineData("{% if false %}unclosed", "unclosed")]
         public void Merge_ParsesTokensAndExpressions(string template, string expected)
         {
             Assert.Equal(expected, Template.Merge(NewContext(), template));
+        }
+
+        [Fact]
+        public void GetTokens_GivesTheSameTokensEachTimeTheSequenceIsWalked()
+        {
+            var tokens = Tokeniser.GetTokens("a{{ b | upper }}c");
+            Assert.Equal("Text StartVariable Name FilterSeparator Name EndVariable Text", string.Join(" ", tokens.Select(t => t.TokenType)));
+            Assert.Equal(7, tokens.Count());
         }
 
         [Theory]
@@ -60,6 +68,7 @@ namespace FolderAgent.Tests
         [InlineData("{{ 5 }}", "was Number when should be Name")]
         [InlineData("x\n{{ s = 1 }}", "Unexpected token in line 2 column 6")]
         [InlineData("{% if n == 'a' %}{% endif %}", "Equality operands must be of the same type.")]
+        [InlineData("a{% if false %}unclosed", "if tag without endif tag")]
         [InlineData("{{ when | dateformat }}", "dateformat filter requires a string parameter")]
         public void Merge_RejectsBadTemplates(string template, string message)
         {

@@ -1,6 +1,9 @@
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using Cane;
 using SDK;
+using SDK.TypeEditors;
 using Xunit;
 
 namespace FolderAgent.Tests
@@ -34,6 +37,22 @@ namespace FolderAgent.Tests
                 .Select(p => new Rule { Variable = p[0], Operator = p[1], Value = p[2] }));
 
             Assert.Equal(expected, rules.Test(context));
+        }
+
+        [Fact]
+        public void TemplateEditor_InsertsAFilterFromAFilterItemOnly()
+        {
+            using (var editor = new TemplateEditor())
+            {
+                editor.templateTextBox.Text = "{{ path }}";
+                editor.templateTextBox.SelectionStart = 5;
+                var filterMenu = (ToolStripMenuItem)typeof(TemplateEditor).GetField("filterMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+
+                filterMenu.PerformClick();
+                Assert.Equal("{{ path }}", editor.templateTextBox.Text);
+                filterMenu.DropDownItems["lower"].PerformClick();
+                Assert.Equal("{{ path  | lower }}", editor.templateTextBox.Text);
+            }
         }
 
         [Theory]

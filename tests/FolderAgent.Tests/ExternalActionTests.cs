@@ -48,7 +48,8 @@ namespace FolderAgent.Tests
         {
             var scope = Scope(NewFile("page.ps", "%!PS\n/Helvetica findfont 24 scalefont setfont 72 720 moveto (Hello) show showpage\n"));
             scope.SetValue("GhostscriptPath", "/usr/bin/gs");
-            var action = new GhostScript.GhostScript { EncryptionRevision = GhostScript.GhostScript.EncryptionRev.R3, OwnerPassword = "secret", Permissions = -3904 };
+            var action = new GhostScript.GhostScript { EncryptionRevision = GhostScript.GhostScript.EncryptionRev.R3, OwnerPassword = "secret", Permissions = -3904,
+                ProcessColorModel = GhostScript.GhostScript.ColorModel.DeviceCMYK, CompressFonts = false };
 
             Runner.Run(action, scope);
 

@@ -22,7 +22,7 @@ namespace FolderAgent.Tests
             var decision = new Decision.Decision();
             decision.Children.Add(new ProxyTreeObject(new Sleep.Sleep { Time = new Interval(2, Interval.UnitOfMeasure.Minutes) }));
             var mail = new SendMail.SendMail { To = "a@example.com", Subject = "{{ path | filename }}" };
-            mail.Children.Add(new ProxyTreeObject(new FolderAttachment.FolderAttachment { Folder = "/tmp/out", FilesToMatch = "*.txt" }));
+            mail.Children.Add(new ProxyTreeObject(new FolderAttachment.FolderAttachment { Folder = "/tmp/out", FilesToMatch = "*.txt", ContentType = "text/plain; charset=utf-8" }));
             var monitor = new FolderMonitor.FolderMonitor { Folder = "/tmp/in", FilesToIgnore = "*.tmp" };
             monitor.Children.Add(new ProxyTreeObject(ifAction));
             monitor.Children.Add(new ProxyTreeObject(decision));
@@ -38,7 +38,7 @@ namespace FolderAgent.Tests
             Assert.Equal("Else", backIf.Children[1].Title);
             Assert.Equal("iends_with", backIf.Rules.Conditions[0].Operator);
             Assert.Equal(120000, ((Sleep.Sleep)back.Children[1].Children[0].Child).Time.MillisecondsToWait());
-            Assert.IsType<FolderAttachment.FolderAttachment>(back.Children[2].Children[0].Child);
+            Assert.Equal("text/plain; charset=utf-8", ((FolderAttachment.FolderAttachment)back.Children[2].Children[0].Child).ContentType);
         }
 
         [Fact]

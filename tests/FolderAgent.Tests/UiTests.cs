@@ -1,15 +1,35 @@
+using System;
+using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using FolderAgentCore.UI;
 using FolderAgentCore.UI.UndoableActions;
 using SDK;
+using SDK.Attributes;
 using Xunit;
 
 namespace FolderAgent.Tests
 {
+    // An action list that must keep one action, as no action of the program does yet.
+    [MinimumChildCount(1)]
+    public class OneOrMoreActions : ActionList.ActionList { }
+
     public class UiTests
     {
         static ProxyTreeObject P(ITreeObject child) => new ProxyTreeObject(child);
+
+        static object Call(ConfigurationForm form, string method, params object[] args) =>
+            typeof(ConfigurationForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
+
+        // What the tree view hands the form when the dragged node is over the target.
+        static DragEventArgs DragOnto(ConfigurationForm form, TreeNode dragged, TreeNode target)
+        {
+            var point = form.treeView.PointToScreen(new Point(target.Bounds.X + 2, target.Bounds.Y + 2));
+            return new DragEventArgs(new DataObject(dragged), 0, point.X, point.Y, DragDropEffects.All, DragDropEffects.None);
+        }
 
         // Monitor [Copy, Mail [Files], If [Then, Else]]
         static ITreeObject Monitor() => new FolderMonitor.FolderMonitor
@@ -51,6 +71,11 @@ namespace FolderAgent.Tests
             undo.Do(new DeleteAction(root.Nodes[0], treeView));
             Assert.False(undo.CanRedo());
             Assert.Equal("Copy,Mail,If,+", Children(root));
+
+            TreeNode then = root.Nodes[2].Nodes[0];   // to the end of another parent
+            undo.Do(new MoveAction(root.Nodes[0], then, then.Nodes.Count, treeView));
+            Assert.Equal("Mail,If,+", Children(root));
+            Assert.Equal("+,Copy", Children(then));
         }
 
         [Fact]
@@ -95,6 +120,43 @@ namespace FolderAgent.Tests
                 Assert.False(ifNode.Nodes[1].CanBeDeleted());
                 Assert.True(root.Nodes[0].CanBeDeleted());
             }
+        }
+
+        [Fact]
+        public void ConfigurationFormDragKeepsChildCountsAndMarksTheChange()
+        {
+            var monitor = Monitor();
+            monitor.Children.Add(P(new OneOrMoreActions { Title = "One", Children = { P(new LogMessage.LogMessage { Title = "Log" }) } }));
+            using (var form = new ConfigurationForm(monitor))
+            {
+                form.Show();
+                TreeNode root = form.treeView.Nodes[0], copy = root.Nodes[0], ifNode = root.Nodes[2], log = root.Nodes[3].Nodes[0];
+                bool CanDrop(TreeNode dragged, TreeNode target) => (bool)Call(form, "IsValidDropTarget", DragOnto(form, dragged, target));
+
+                Assert.Equal("Log,+", Children(root.Nodes[3]));
+                Assert.False(log.CanBeDeleted());             // its list keeps one action
+                Assert.False(CanDrop(log, copy));
+                Assert.False(CanDrop(copy, root));            // the top node holds monitors
+                Assert.False(CanDrop(copy, ifNode.Nodes[0])); // If has its two children
+                Assert.True(CanDrop(copy, ifNode));
+
+                Call(form, "OnTreeViewDragDrop", form.treeView, DragOnto(form, copy, ifNode));
+                Assert.Equal("Mail,Copy,If,One,+", Children(root));
+                Assert.True(form.Controls.OfType<ToolStrip>().Single().Items["toolbarUndo"].Enabled);
+            }
+        }
+
+        // Mono has no message-mode pipes, so here every pass of the logging thread fails.
+        [Fact]
+        public void LoggingThreadReportsAPipeFailureOnceAndWaitsBeforeRetrying()
+        {
+            Paths.ConfigDirectoryPath = Path.Combine(Path.GetTempPath(), "fa-log-" + Guid.NewGuid().ToString("N"));
+            var thread = new LoggingThread(null);
+            Thread.Sleep(1500);
+            thread.Stop();
+
+            Assert.Single(File.ReadAllLines(Logger.LogFilePath), line => line.Contains("Error: The log view can't receive log messages"));
+            Directory.Delete(Paths.ConfigDirectoryPath, true);
         }
     }
 }

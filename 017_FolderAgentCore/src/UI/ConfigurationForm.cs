@@ -148,7 +148,9 @@ namespace FolderAgentCore.UI
 // ReSharper restore PossibleNullReferenceException
 				}
 
-				addNodeContextMenu.Closed += (o, args) => node.Tag = oldTag;
+				ToolStripDropDownClosedEventHandler restoreTag = null;
+				restoreTag = (o, args) => { node.Tag = oldTag; addNodeContextMenu.Closed -= restoreTag; };
+				addNodeContextMenu.Closed += restoreTag;
 				addNodeContextMenu.Show(treeView, e.X, e.Y);
 
 				return;
@@ -570,9 +572,12 @@ namespace FolderAgentCore.UI
 				return;
 
 			// Label is null when an edit ends without a change. A new title is set straight on the
-			// object, bypassing the undo manager and _dirty.
+			// object, bypassing the undo manager, and marks the form changed.
 			if (e.Label != null)
+			{
 				treeObject.Title = e.Label;
+				_dirty = true;
+			}
 			// Selection was cleared before the edit, so reselecting raises AfterSelect, and the
 			// grid shows the new title.
 			treeView.SelectedNode = e.Node;
@@ -619,6 +624,8 @@ namespace FolderAgentCore.UI
 				dropIndex--;
 
 			_undoManager.Do(new MoveAction(draggedNode, dropNode.Parent, dropIndex, treeView));
+			_dirty = true;
+			SetToolbarIcons();
 		}
 
 		/// <summary>
@@ -651,17 +658,18 @@ namespace FolderAgentCore.UI
 			if (!ReferenceEquals(draggedNode.Parent, target.Parent))
 			{
 			// Can't add a node if the parent node has exceeded its maximum
-				var parentTreeObject = target.Parent.Tag as ITreeObject;
-				// The receiving parent must have fewer children than its maximum.
-				if (parentTreeObject != null && parentTreeObject.Children.Count >= parentTreeObject.GetMaximumChildCount())
+				var parentTreeObject = target.Parent?.Tag as ITreeObject;
+				// The receiving parent must have fewer children than its maximum. The nodes are
+				// counted, as a node's object holds no children, and add entries are left out.
+				if (parentTreeObject != null && target.Parent.GetChildNodeCount() >= parentTreeObject.GetMaximumChildCount())
 					return false;
 
 				// Can't remove the last node of a parent node.
 				var dragParentTreeObject = draggedNode.Parent.Tag as ITreeObject;
 
 				// The source parent must keep at least its minimum. Example: with minimum 1 and
-				// one node, the drag is refused.
-				if (draggedNode.Parent.Nodes.Count <= dragParentTreeObject.GetMinimumChildCount())
+				// one node besides the add entry, the drag is refused.
+				if (draggedNode.Parent.GetChildNodeCount() <= dragParentTreeObject.GetMinimumChildCount())
 					return false;
 			}
 

@@ -27,7 +27,9 @@ namespace FolderAgentCore.UI
         private void ThreadProc()
         {
             // Each pass creates a fresh single-instance pipe, so after a writer disconnects or any
-            // error occurs a new writer can connect.
+            // error occurs a new writer can connect. A failure is logged once and the next pass
+            // waits a second.
+            string lastError = null;
             while (_continue)
             {
                 // (1) Try to connect to the log-writer.
@@ -39,8 +41,12 @@ namespace FolderAgentCore.UI
                         ConnectToPipeAndRead(namedPipeServer);
                     }
                 }
-                catch
+                catch (System.Exception e)
                 {
+                    if (e.Message != lastError)
+                        Logger.LogMessage("The log view can't receive log messages: " + e.Message, true);
+                    lastError = e.Message;
+                    _stopEvent.WaitOne(1000);
                 }
             }
         }

@@ -92,6 +92,14 @@ namespace FolderAgentCore.UI
       return node.Tag is AddNewObjectTag;
     }
 
+    /// <summary>
+    /// The child nodes that hold objects, leaving out the add entry.
+    /// </summary>
+    public static int GetChildNodeCount(this TreeNode node)
+    {
+      return node.Nodes.OfType<TreeNode>().Count(child => !child.IsAddNode());
+    }
+
     public static bool HasAddNodeChild(this TreeNode node)
     {
       return node.Nodes.OfType<TreeNode>().Any(child => child.Tag is AddNewObjectTag);
@@ -117,7 +125,7 @@ namespace FolderAgentCore.UI
 
     /// <summary>
     /// A parent whose Tag is not an ITreeObject imposes no minimum. Otherwise the node can be
-    /// deleted only while the sibling count exceeds the minimum. That count includes any add entry.
+    /// deleted only while the sibling count exceeds the minimum. That count leaves out any add entry.
     /// </summary>
     public static bool CanBeDeleted(this TreeNode node)
     {
@@ -127,7 +135,7 @@ namespace FolderAgentCore.UI
       var parent = node.Parent.Tag as ITreeObject;
       if (parent == null) return true;
       var minimumChildCount = parent.GetMinimumChildCount();
-      if (node.Parent.Nodes.Count <= minimumChildCount) return false;
+      if (node.Parent.GetChildNodeCount() <= minimumChildCount) return false;
       return true;
     }
 

@@ -45,12 +45,12 @@ namespace FolderAgentCore.UI
             // own icon.
             Image treeObjectImage = IconsImageList.ImageList.Images[treeObject.GetType().ToString()] ?? treeObject.Icon;
             Graphics graphics = e.Graphics;
-            Brush textColor = new SolidBrush(e.State.HasFlag(DrawItemState.Selected) ? Color.White : Color.Black);
+            using Brush textColor = new SolidBrush(e.State.HasFlag(DrawItemState.Selected) ? Color.White : Color.Black);
             int lineHeight = Font.Height * 2;
             // Centres two text lines vertically: with a 13-pixel font, (48 - 26) / 2 = 11 pixels
             // from the top.
             int height = (LineHeight - lineHeight) / 2;
-            Font boldFont = new Font(Font, FontStyle.Bold);
+            using Font boldFont = new Font(Font, FontStyle.Bold);
 
             if (treeObjectImage != null)
             {

@@ -24,12 +24,12 @@ namespace SDK.TypeEditors
             if (editorService == null) { return valueList; }
 
             // Create the form.
-            var commonTemplatesForm = new CommonTemplatesForm { keyValueTextBox = { Text = string.Join(Environment.NewLine, valueList) } };
+            using var commonTemplatesForm = new CommonTemplatesForm { keyValueTextBox = { Text = string.Join(Environment.NewLine, valueList) } };
 
             // Show the form.
             if (commonTemplatesForm.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                return commonTemplatesForm.keyValueTextBox.Text.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Select(line => line.Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries)).Where(splitLine => splitLine.Count() == 2).Select(splitLine => new CommonTemplate { Key = splitLine[0], Value = splitLine[1] }).ToList();
+                return commonTemplatesForm.keyValueTextBox.Text.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Select(line => line.Split(new[] { '=' }, 2)).Where(splitLine => splitLine.Count() == 2).Select(splitLine => new CommonTemplate { Key = splitLine[0], Value = splitLine[1] }).ToList();
             }
             return valueList;
         }

@@ -70,9 +70,10 @@ namespace SDK.TypeEditors
       Font = SystemFonts.MessageBoxFont;
       InitializeComponent();
       // Attribute names are fetched off the UI thread so the dialog opens without waiting; their
-      // menu items appear as they are added.
+      // menu items appear as they are added. The task starts once the window exists, as Invoke
+      // needs its handle.
       var attributesTask = new Task(InitialiseAttributesMenu);
-      attributesTask.Start();
+      Load += (sender, e) => attributesTask.Start();
     }
 
     void InitialiseAttributesMenu()
@@ -172,7 +173,8 @@ namespace SDK.TypeEditors
 
     void OnFilterMenu(object sender, EventArgs e)
     {
-      if (!SelectionInVariable()) return;
+      // The Filter item itself only opens its list of filters.
+      if (!SelectionInVariable() || sender == filterMenu) return;
       var item = sender as ToolStripMenuItem;
       // Filter names are the menu items' Name values; a sender that is not a menu item falls back
       // to its ToString text.

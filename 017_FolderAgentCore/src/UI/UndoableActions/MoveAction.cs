@@ -56,9 +56,9 @@ namespace FolderAgentCore.UI.UndoableActions
         private bool IndexOutOfBounds()
         {
             TreeNode newParent = _rootNode.GetNodeFromIndexPath(_newParentPath);
-            // Index equal to Count is rejected, so a node can never be appended at the end of a
-            // parent.
-            return _newIndex < 0 || _newIndex >= newParent.Nodes.Count;
+            // Within one parent the node is removed first, so Count - 1 is the last index; another
+            // parent can take it at its end, at index Count.
+            return _newIndex < 0 || _newIndex > newParent.Nodes.Count - (ReferenceEquals(_node.Parent, newParent) ? 1 : 0);
         }
 
         public override void Undo()

@@ -193,11 +193,11 @@ namespace Cane
 
 		private TreeNode And()
 		{
-			var node = Equaluality();
+			var node = Equality();
 			while (_currentToken.TokenType == TokenType.And)
 			{
 				Match(TokenType.And);
-				node = new TreeNode(NodeType.And, new[] { node, Equaluality() });
+				node = new TreeNode(NodeType.And, new[] { node, Equality() });
 			}
 			return node;
 		}
@@ -206,7 +206,7 @@ namespace Cane
 		/// Only one equality operator is consumed here. A second one, as in a == b == c, is left
 		/// for the caller to meet.
 		/// </summary>
-		private TreeNode Equaluality()
+		private TreeNode Equality()
 		{
 			var node = Relational();
 			switch (_currentToken.TokenType)

@@ -143,7 +143,7 @@ namespace Cane
             return value.IndexOf((string)parameters[0], comparison) != -1;
         }
 
-        private object StartsWith(dynamic o, List<object> parameters, StringComparison comparison)
+        private object StartsWith(dynamic variable, List<object> parameters, StringComparison comparison)
         {
             if (parameters.Count != 1 || !(parameters[0] is string))
             {
@@ -151,18 +151,18 @@ namespace Cane
             }
 
             // value stays dynamic, so StartsWith binds at run time to the string overload.
-            var value = o.ToString();
+            var value = variable.ToString();
             return value.StartsWith((string)parameters[0], comparison);
         }
 
-        private object EndsWith(dynamic o, List<object> parameters, StringComparison comparison)
+        private object EndsWith(dynamic variable, List<object> parameters, StringComparison comparison)
         {
             if (parameters.Count != 1 || !(parameters[0] is string))
             {
                 throw new ApplicationException("ends_with filter requires one string parameter.");
             }
 
-            var value = o.ToString();
+            var value = variable.ToString();
             return value.EndsWith((string)parameters[0], comparison);
         }
 
@@ -307,18 +307,18 @@ namespace Cane
             // padWidth stays dynamic but is known to hold an int, which selects PadLeft(int, char)
             // below.
             var padWidth = parameters.First();
-            char padingCharacter = '0';
+            char paddingCharacter = '0';
             if (parameters.Count > 1)
             {
                 // Only a one-character string is accepted, so a number such as 7 must be quoted to
                 // be used as the pad character.
                 if (!(parameters[1] is string) || parameters[1].ToString().Length != 1)
                     throw new ApplicationException("The pad filter second parameter should be a single character string.");
-                padingCharacter = (char)(parameters[1].ToString()[0]);
+                paddingCharacter = (char)(parameters[1].ToString()[0]);
             }
             // PadLeft never truncates: with "Lor", width 10 gives "0000000Lor" (7 pad characters),
             // while width 2 or 3 returns "Lor" unchanged. A negative width makes PadLeft throw.
-            return variable.ToString().PadLeft(padWidth, padingCharacter);
+            return variable.ToString().PadLeft(padWidth, paddingCharacter);
         }
 
 		#endregion
@@ -521,17 +521,17 @@ namespace Cane
         private static object CalculateMD5Hash(dynamic input)
         {
             using (dynamic stream = File.OpenRead(input.ToString()))
-            using (var x = MD5.Create())
+            using (var md5 = MD5.Create())
             {
-                var hash = x.ComputeHash(stream);
+                var hash = md5.ComputeHash(stream);
                 // Gives 32 uppercase hex digits, with the dashes BitConverter adds removed.
                 return BitConverter.ToString(hash).Replace("-", "");
             }
         }
 
 
-        private static object CalculateSHA256Hash(dynamic v) {
-            using (var stream = File.OpenRead(v.ToString()))
+        private static object CalculateSHA256Hash(dynamic input) {
+            using (var stream = File.OpenRead(input.ToString()))
             using ( SHA256Managed sha = new SHA256Managed()) {
                 // BitConverter gives "AB-CD-..."; dropping the dashes leaves 64 uppercase hex
                 // characters.
@@ -539,18 +539,18 @@ namespace Cane
             }
         }
 
-        public static dynamic GetMimeType(dynamic v) {
-            var extension = Path.GetExtension(v.ToString());
+        public static dynamic GetMimeType(dynamic path) {
+            var extension = Path.GetExtension(path.ToString());
             if (string.IsNullOrWhiteSpace(extension)) return "application/octet-stream";
             // The list is read again on every call, and if the file is missing this throws.
-            foreach (var type in File.ReadAllLines(MimeTypesPath)) {
+            foreach (var line in File.ReadAllLines(MimeTypesPath)) {
                 // Each line must split into exactly two fields, the extension without its dot and
                 // then the type; other lines are skipped.
-                string[] vals = type.Split(new Char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                if (vals.Length == 2) {
+                string[] fields = line.Split(new Char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                if (fields.Length == 2) {
                     // Substring(1) drops the leading dot that GetExtension keeps, and the match
                     // ignores case, so "file.TXT" matches a "txt" entry.
-                    if (string.Equals(extension.Substring(1), vals[0], StringComparison.OrdinalIgnoreCase)) return vals[1];
+                    if (string.Equals(extension.Substring(1), fields[0], StringComparison.OrdinalIgnoreCase)) return fields[1];
                 }
             }
             return "application/octet-stream";

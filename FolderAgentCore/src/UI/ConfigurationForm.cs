@@ -488,14 +488,14 @@ namespace FolderAgentCore.UI
 
 		private ITreeObject GetTreeObjectFromClipboard()
 		{
-			IDataObject o = Clipboard.GetDataObject();
+			IDataObject data = Clipboard.GetDataObject();
 
 			// With no "faxml" data this returns null, and IsMatchingType then gives false for
 			// every type, because 'is' is false for null.
-			if (o == null || !o.GetFormats().Contains("faxml")) 
+			if (data == null || !data.GetFormats().Contains("faxml")) 
 				return null;
 
-			var xml = (string)o.GetData("faxml");
+			var xml = (string)data.GetData("faxml");
 
 			return TreeObjectExtensions.ToTreeObject(xml);
 		}

@@ -175,8 +175,8 @@ namespace FolderAgentCore.UI
     private static string GetAddNodeText(ITreeObject parent)
     {
       var t = parent.GetType();
-      var p = t.GetCustomAttributes(typeof (AttachmentPromptAttribute), false);
-      foreach (AttachmentPromptAttribute prompt in p)
+      var promptAttributes = t.GetCustomAttributes(typeof (AttachmentPromptAttribute), false);
+      foreach (AttachmentPromptAttribute prompt in promptAttributes)
       {
         return prompt.Prompt;
       }

@@ -46,10 +46,10 @@ namespace FolderAgentCore.UI
             Image treeObjectImage = IconsImageList.ImageList.Images[treeObject.GetType().ToString()] ?? treeObject.Icon;
             Graphics graphics = e.Graphics;
             using Brush textColor = new SolidBrush(e.State.HasFlag(DrawItemState.Selected) ? Color.White : Color.Black);
-            int lineHeight = Font.Height * 2;
+            int textHeight = Font.Height * 2;
             // Centres two text lines vertically: with a 13-pixel font, (48 - 26) / 2 = 11 pixels
             // from the top.
-            int height = (LineHeight - lineHeight) / 2;
+            int textTop = (LineHeight - textHeight) / 2;
             using Font boldFont = new Font(Font, FontStyle.Bold);
 
             if (treeObjectImage != null)
@@ -58,8 +58,8 @@ namespace FolderAgentCore.UI
             }
             // Text starts at LineHeight from the left, leaving a square slot for the icon drawn at
             // an 8-pixel inset.
-            graphics.DrawString(treeObject.GetDisplayName(), boldFont, textColor, e.Bounds.Left + LineHeight, e.Bounds.Top + height);
-            graphics.DrawString(treeObject.GetDescription(), Font, textColor, e.Bounds.Left + LineHeight, e.Bounds.Top + height + Font.Height);
+            graphics.DrawString(treeObject.GetDisplayName(), boldFont, textColor, e.Bounds.Left + LineHeight, e.Bounds.Top + textTop);
+            graphics.DrawString(treeObject.GetDescription(), Font, textColor, e.Bounds.Left + LineHeight, e.Bounds.Top + textTop + Font.Height);
         }
 
         private void OnDoubleClick(object sender, EventArgs e)

@@ -34,10 +34,10 @@ namespace SDK.TypeEditors
             // browser always has a start folder.
             path = string.IsNullOrWhiteSpace(path) ? "/" : path;
 
-            IWindowsFormsEditorService wfes = provider.GetService(typeof(IWindowsFormsEditorService)) as IWindowsFormsEditorService;
+            IWindowsFormsEditorService editorService = provider.GetService(typeof(IWindowsFormsEditorService)) as IWindowsFormsEditorService;
             // Without the editor service no dialog can be shown, so the start path is returned
             // unchanged; a blank input therefore comes back as "/".
-            if (wfes == null)
+            if (editorService == null)
             {
                 return path;
             }
@@ -50,7 +50,7 @@ namespace SDK.TypeEditors
             {
                 // Any result other than OK, such as Cancel, keeps the original path, which this
                 // method's contract requires when nothing changed.
-                if (wfes.ShowDialog(browser) == DialogResult.OK)
+                if (editorService.ShowDialog(browser) == DialogResult.OK)
                 {
                     // The browser is disposed when the using block ends, so its path is read here,
                     // inside the block.

@@ -229,14 +229,14 @@ namespace SDK.TypeEditors
 
     void UpdateHeight()
     {
-      // This local shadows the form's Height: 180 px with the test rows hidden, 290 px with them
-      // shown, plus 200 px for multiline, so 490 px at most.
-      var Height = testCheckBox.Checked ? 290 : 180;
+      // 180 px with the test rows hidden, 290 px with them shown, plus 200 px for multiline, so
+      // 490 px at most.
+      var height = testCheckBox.Checked ? 290 : 180;
       if (templateTextBox.Multiline)
       {
-        Height += 200;
+        height += 200;
       }
-      Size = new Size(Size.Width, Height);
+      Size = new Size(Size.Width, height);
     }
 
     void UpdateControlVisibility()

@@ -29,7 +29,7 @@ namespace FolderAgentCore.UI.UndoableActions
       var node = _treeView.Nodes[0].GetNodeFromIndexPath(_nodePath);
       // Do reads the clipboard each time it runs, so a redo pastes whatever the clipboard holds at
       // that moment.
-      node.Replace(((string) item).ToTreeObject());
+      node.Replace(item.ToTreeObject());
     }
 
     public override void Undo()

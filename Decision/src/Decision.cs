@@ -97,13 +97,13 @@ namespace Decision
 		}
 		public void Run(IContext scope)
 		{
-			bool succeess = Rules.Test(scope);
+			bool success = Rules.Test(scope);
 
 			// The result is stored even when it is false, so later steps see this decision's
 			// outcome rather than an earlier one.
-			scope.SetValue("success", succeess);
+			scope.SetValue("success", success);
 
-			if(succeess)
+			if(success)
 			{
 				RunAll(scope);
 			}
@@ -145,9 +145,9 @@ namespace Decision
 			{
 				// Form.ActiveForm is refreshed, not the form passed in; if the active form has no
 				// property grid, nothing is refreshed.
-				IFormWithPropertyGrid bFrm = Form.ActiveForm as IFormWithPropertyGrid;
-				if (bFrm != null)
-					bFrm.RefreshPropertyGridSelectedObject();
+				IFormWithPropertyGrid propertyGridForm = Form.ActiveForm as IFormWithPropertyGrid;
+				if (propertyGridForm != null)
+					propertyGridForm.RefreshPropertyGridSelectedObject();
 			}
 		}
 	}

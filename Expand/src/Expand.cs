@@ -98,16 +98,16 @@ namespace Expand
 
         public bool Initialise(Form form)
         {
-            using var _form = new TemplateEditor { Text = "Destination Folder" };
+            using var editor = new TemplateEditor { Text = "Destination Folder" };
             // Cancelling the prompt returns false, so the action is not initialised and no
             // destination is set.
-            if (_form.ShowDialog(form) != System.Windows.Forms.DialogResult.OK)
+            if (editor.ShowDialog(form) != System.Windows.Forms.DialogResult.OK)
             {
                 return false;
             }
             else
             {
-                this.DestinationFolder = _form.templateTextBox.Text;
+                this.DestinationFolder = editor.templateTextBox.Text;
                 return true;
             }
         }

@@ -238,7 +238,7 @@ namespace FolderMonitor
                 scope.SetValue("base_path", Folder);
                 scope.SetValue("relative_path", fi.FullName.Substring(Folder.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length + 1));
                 scope.SetValue("is_new", IsNew(fi));
-                scope.SetValue("attributes", new Lazy<Dictionary<string, object>>(() => (Dictionary<string, object>)Shell.GetShellAttributesForFile(fi.FullName)));
+                scope.SetValue("attributes", new Lazy<Dictionary<string, object>>(() => Shell.GetShellAttributesForFile(fi.FullName)));
 
                 RunActions(scope);
             }
@@ -254,8 +254,7 @@ namespace FolderMonitor
         {
             var modified = fi.ExtendedLastWriteTimeUtc().Ticks;
             var created = fi.ExtendedCreationTimeUtc().Ticks;
-            var ticks = Math.Max(modified, created);
-            return ticks;
+            return Math.Max(modified, created);
         }
 
         public void AddPathToDatabase(long ticks, FileInfo fi)

@@ -104,16 +104,16 @@ namespace PowerShellAction
 
         public bool Initialise(Form form)
         {
-            var po = new PlainTextForm();
-            po.Text = "Edit PowerShell Script";
+            var editorForm = new PlainTextForm();
+            editorForm.Text = "Edit PowerShell Script";
             // Each backslash-n marker becomes a real line break, so the stored text "a\nb" shows
             // as two lines, a and b.
-            po.textBox.Text = string.Join(Environment.NewLine, Script.Split(new[] { @"\n" }, StringSplitOptions.None));
-            if (po.ShowDialog(form) == DialogResult.OK)
+            editorForm.textBox.Text = string.Join(Environment.NewLine, Script.Split(new[] { @"\n" }, StringSplitOptions.None));
+            if (editorForm.ShowDialog(form) == DialogResult.OK)
             {
                 // Real line breaks are folded back into markers, so two lines a and b are saved as
                 // "a\nb".
-                Script = string.Join(@"\n", po.textBox.Text.Split(new[] { Environment.NewLine }, StringSplitOptions.None));
+                Script = string.Join(@"\n", editorForm.textBox.Text.Split(new[] { Environment.NewLine }, StringSplitOptions.None));
                 return true;
             }
             return false;
@@ -139,7 +139,7 @@ namespace PowerShellAction
                 ps.Runspace = runspace;
                 ps.AddScript(string.Join(Environment.NewLine, shell_script));
                 // Every pipeline output object is converted to a string for logging.
-                var o = ps.Invoke<string>();
+                var results = ps.Invoke<string>();
 
                 if (ps.HadErrors)
                 {
@@ -152,10 +152,10 @@ namespace PowerShellAction
                     // Only failures set this value. A clean run leaves "success" as it was.
                     scope.SetValue("success", false);
                 }
-                foreach (var obj in o)
+                foreach (var result in results)
                 {
                     // Output is still logged after errors, so partial results appear in the log.
-                    Logger.LogMessage(obj,false);
+                    Logger.LogMessage(result,false);
                 }
             }
         }

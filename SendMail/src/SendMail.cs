@@ -70,40 +70,40 @@ namespace SendMail
             dynamic userName = scope.GetValue("SMTPUserName");
             dynamic password = scope.GetValue("SMTPPassword");
             dynamic ignoreSSLErrors = scope.GetValue("SMTPIgnoreSSLErrors");
-            using (SmtpClient sc = new SmtpClient(host, port))
+            using (SmtpClient smtpClient = new SmtpClient(host, port))
             using (DisposableList<AttachmentDetail> attachments = GetAttachments(scope))
-            using (MailMessage mm = new MailMessage())
+            using (MailMessage message = new MailMessage())
             {
                 if (useAuthentication)
-                    sc.Credentials = new NetworkCredential(userName, password);
+                    smtpClient.Credentials = new NetworkCredential(userName, password);
 
-                sc.EnableSsl |= useSSL;
+                smtpClient.EnableSsl |= useSSL;
                 var subject = Template.Merge(scope, Subject);
 
                 var templateScope = CreateLocalScope(scope, attachments);
                 var body = Template.Merge(templateScope, Body);
                 var lines = body.Split(new String[] { "\\n" }, StringSplitOptions.None);
 
-                mm.From = new MailAddress(From);
-                mm.Body = String.Join(Environment.NewLine, lines);
-                mm.BodyEncoding = Encoding.UTF8;
-                mm.Subject = subject;
-                mm.SubjectEncoding = Encoding.UTF8;
-                mm.To.Add(To);
+                message.From = new MailAddress(From);
+                message.Body = String.Join(Environment.NewLine, lines);
+                message.BodyEncoding = Encoding.UTF8;
+                message.Subject = subject;
+                message.SubjectEncoding = Encoding.UTF8;
+                message.To.Add(To);
                 if (!String.IsNullOrWhiteSpace(Cc))
-                    mm.CC.Add(Cc);
+                    message.CC.Add(Cc);
                 if (!String.IsNullOrWhiteSpace(Bcc))
-                    mm.Bcc.Add(Bcc);
-                AddAttachmentsToMessage(templateScope, mm, attachments);
+                    message.Bcc.Add(Bcc);
+                AddAttachmentsToMessage(templateScope, message, attachments);
 
                 RemoteCertificateValidationCallback previousCallback = ServicePointManager.ServerCertificateValidationCallback;
                 ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) =>
-                    object.ReferenceEquals(sender, sc)
+                    object.ReferenceEquals(sender, smtpClient)
                         ? (errors == SslPolicyErrors.None || ignoreSSLErrors)
                         : (previousCallback != null ? previousCallback(sender, certificate, chain, errors) : errors == SslPolicyErrors.None);
                 try
                 {
-                    sc.Send(mm);
+                    smtpClient.Send(message);
                 }
                 finally
                 {
